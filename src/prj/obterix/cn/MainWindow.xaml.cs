@@ -283,6 +283,7 @@ public partial class MainWindow : Window
                 break;
             case tagUIStatus.Alert:
                 alertStart();
+                ani_start();
                 break;
         }
     }
