@@ -319,10 +319,10 @@ public partial class MainWindow : Window
     /// <param name="bEnable"></param>
     private void enableDesignMode(bool bEnable = true)
     {
-        var ers = bEnable ? Visibility.Visible : Visibility.Hidden;
+        var visibility = bEnable ? Visibility.Visible : Visibility.Hidden;
         foreach (Thumb p in this._listThumb)
         {
-            p.Visibility = ers;
+            p.Visibility = visibility;
         }
     }
 
