@@ -150,9 +150,9 @@ public partial class MainWindow : Window
         //点线区域
         foreach (var item in canvas1.Children)
         {
-            if (item is Thumb)
+            if (item is Thumb thumb)
             {
-                this._listThumb.Add(item as Thumb);
+                this._listThumb.Add(thumb);
             }
         }
 
