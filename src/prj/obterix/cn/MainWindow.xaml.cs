@@ -37,7 +37,7 @@ public partial class MainWindow : Window
             uu.handle_canvasDragFxElem(this.panel1);
             // Dragging the region moves all points, but handle_shape_move ignores it outside
             // Design mode.
-            uu.handle_canvasDragShape(this.polygon1, ((double shift_x, double shift_y) => this.handle_shape_move(this._pc1, shift_x, shift_y)));
+            uu.handle_canvasDragShape(this.polygon1, (shift_x, shift_y) => this.handle_shape_move(this._pc1, shift_x, shift_y));
             this.updatePostionBoxes();
 
             _engine = new InfSdcbPaddleOcr();
