@@ -119,8 +119,8 @@ public partial class MainWindow : Window
     /// </summary>
     private void updatePostionBoxes()
     {
-        // Count - 1 skips the closing point. Even indices 0 and 2 map to thumbs 0 and 1 through i
-        // / 2.
+        // Count - 1 skips the closing point. Even indices 0 and 2 map to thumbs 0 and 1
+        // through i / 2.
         for (int i = 0; i < _pc1.Count - 1; i++)
         {
             if (i % 2 == 0)
