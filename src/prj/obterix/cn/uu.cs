@@ -102,10 +102,6 @@ public static partial class uu
     /// </summary>
     public static Bitmap? snapScr(Rectangle rc)
     {
-        if (rc.Width <= 0 || rc.Height <= 0)
-        {
-            return null;
-        }
         Bitmap? bmp = null;
         try
         {
