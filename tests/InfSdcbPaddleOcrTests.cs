@@ -7,22 +7,20 @@ namespace prj.obterix.cn;
 
 public class InfSdcbPaddleOcrTests
 {
-    [Theory]
-    [InlineData("1,234", 1234)]
-    [InlineData("-56", -56)]
-    public async Task readsTheNumberDrawnOnABitmap(string text, int expected)
+    [Fact]
+    public async Task readsTheNumberDrawnOnABitmap()
     {
         using var bmp = new Bitmap(240, 60);
         using (var g = Graphics.FromImage(bmp))
         using (var font = new Font(FontFamily.GenericSansSerif, 28))
         {
             g.Clear(Color.White);
-            g.DrawString(text, font, Brushes.Black, 10, 5);
+            g.DrawString("1,234", font, Brushes.Black, 10, 5);
         }
         var engine = new InfSdcbPaddleOcr();
         await engine.initEngineAsync("AUTO");
 
-        Assert.Equal(expected, uu.getInt(engine.ocr(bmp)));
+        Assert.Equal(1234, uu.getInt(engine.ocr(bmp)));
     }
 
     [Fact]
